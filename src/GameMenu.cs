@@ -3,6 +3,7 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.HighLevel.UI;
 using SPEngine;
+using Seeker;
 
 namespace Runner {
 	public class GameMenu : Scene {
@@ -19,7 +20,7 @@ namespace Runner {
 
 		public bool			m_FlippedControls;
 		public bool			m_InsertedScore;
-		public Score		m_Score;
+		public SPEScore	m_Score;
 		public bool 		m_Audio;
 		public int			m_CheckTicks;
 		public string		m_HiScoreText;
@@ -289,7 +290,7 @@ namespace Runner {
 			PauseBtn.Text = "Pause";
 			
 			AppMain.m_GameScene.m_UpdateCount = 0;
-			m_Score = new Score(AppMain.m_MainMenu.m_UserName, 0);
+			m_Score = new SPEScore(AppMain.m_MainMenu.m_UserName, 0);
 			m_InsertedScore = false;
 			m_HiScoreText = "Hi-Score: " + AppMain.m_MainMenu.m_HighScores.Serialize().Replace('\n', ' ');
             m_HiScorePosition = new Vector2((float)AppMain.m_Graphics.Screen.Width, (float)AppMain.m_Graphics.Screen.Height);
