@@ -73,7 +73,7 @@ namespace SPEngine
 			int		FontCharacterVertexCount	= Msh.FontCharacterVertexCount();
 			int		CurrentVertexCount			= Msh.GetCurrentVertexCount();
 			int		MaxVertexCount				= Msh.GetMaxVertexCount();
-			for(int ixText = 0; ixText < Text.Length && CurrentVertexCount + FontCharacterVertexCount < MaxVertexCount; ixText++)
+			for(int ixText = 0; ixText < Text.Length && CurrentVertexCount + FontCharacterVertexCount <= MaxVertexCount; ixText++)
 			{
 				// Line feed
 				if(Text[ixText] == '\n')

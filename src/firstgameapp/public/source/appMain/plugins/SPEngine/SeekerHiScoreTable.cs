@@ -87,7 +87,7 @@ namespace Seeker
 			
 			int		Top		= Offset + Count > m_ScoreList.Count ? m_ScoreList.Count : Offset + Count;
 			for(int iScore = Offset; iScore < Top; iScore++)
-				Output		= Output + (iScore > 0 ? "\n" : "") + m_ScoreList[iScore].m_Name + " " + m_ScoreList[iScore].m_Score;
+				Output		= Output + (iScore > Offset ? "\n" : "") + m_ScoreList[iScore].m_Name + " " + m_ScoreList[iScore].m_Score;
 			
 			return Output;
 		}
@@ -138,7 +138,7 @@ namespace Seeker
 				{
 					m_ScoreList.Insert(iScore, S);
 					
-					if(m_ScoreList.Count >= MaxScores)
+					if(m_ScoreList.Count > MaxScores)
 						m_ScoreList.RemoveAt(m_ScoreList.Count - 1);
 					
 					return true;
@@ -146,7 +146,7 @@ namespace Seeker
 			}
 			
 			m_ScoreList.Add(S);
-			if(m_ScoreList.Count >= MaxScores)
+			if(m_ScoreList.Count > MaxScores)
 			{
 				m_ScoreList.RemoveAt(m_ScoreList.Count - 1);
 				return false;
