@@ -14,7 +14,7 @@ namespace Sce.PlayStation.Core.Graphics
 	public enum BlendFuncFactor { SrcAlpha, OneMinusSrcAlpha }
 	public enum DepthFuncMode { LEqual }
 	public enum ClearMask { Color = 1, Depth = 2, ColorDepthBuffer = 3 }
-	public enum DrawMode { Points, Lines, LineStrip, Triangles, TriangleStrip, TriangleFan }
+	public enum DrawMode { Triangles }
 	public enum VertexFormat { Float2, Float3, Float4 }
 	public enum PixelFormat { Rgba }
 

@@ -6,7 +6,7 @@ using System.IO;
 namespace Sce.PlayStation.Core.Imaging
 {
 	public enum FontAlias { System }
-	public enum FontStyle { Regular, Bold, Italic }
+	public enum FontStyle { Regular }
 	public enum ImageMode { Rgba }
 
 	public struct ImageSize

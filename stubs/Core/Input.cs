@@ -15,7 +15,7 @@ using Sce.PlayStation.HighLevel.UI;
 
 namespace Sce.PlayStation.Core.Input
 {
-	public enum TouchStatus { None, Down, Up, Move }
+	public enum TouchStatus { Down, Up, Move }
 
 	public struct TouchData
 	{

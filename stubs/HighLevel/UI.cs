@@ -13,7 +13,7 @@ using Sce.PlayStation.Core.Input;
 namespace Sce.PlayStation.HighLevel.UI
 {
 	public enum LayoutOrientation { Horizontal, Vertical }
-	public enum ButtonStyle { Default, Custom }
+	public enum ButtonStyle { Custom }
 
 	[Flags]
 	public enum Anchors { None = 0, Top = 1, Bottom = 2, Height = 4, Left = 8, Right = 16, Width = 32 }
