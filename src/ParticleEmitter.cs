@@ -38,6 +38,7 @@ namespace Runner
 			for (int i = 0; i < m_Particles.Length; i++) {
 				if(m_Particles[i].m_AliveTicks > 0){
 					int BufferIndex = M.GetNextQuadBuffer();
+					if(BufferIndex == -1) break;
 					
 					SPEVertex_Simple.SetBufferPoint(
 						M,

@@ -120,6 +120,8 @@ namespace Runner.Tests
 			Assert.Contains("sound: play Explosion.wav", App.Printed(() => App.Crash(Run)));
 			Assert.True(Run.m_Dead);
 			Assert.False(Run.m_Finished);
+			// a mesh with room for two of the particles' quads takes two and no more
+			Assert.Equal(2, Run.m_DeadEmitter.UpdateRender(new SPEMesh<SPEVertex_Simple>(1, 12), AppMain.m_GameScene.LookUpCamera(0)));
 
 			int Ticks		= 1;
 			while (!Run.m_Finished)

@@ -64,11 +64,14 @@ namespace Runner
 
 			while ((m_Thread.ThreadState & System.Threading.ThreadState.SuspendRequested) == 0)
 			{
+				// the main thread may clear m_Game at any time: this pass keeps to the game it starts with
+				Game Current	= m_Game;
+
 				while (m_StopWatch.ElapsedTicks >= m_Elapsed + m_Frequency)
 				{
-					if (m_Game != null && (m_LockFlag & 2) == 0)
+					if (Current != null && (m_LockFlag & 2) == 0)
 					{
-						m_Game.Update();
+						Current.Update();
 
 						m_UpdateCount++;
 
@@ -81,7 +84,7 @@ namespace Runner
 					m_Elapsed += m_Frequency;
 				}
 
-				if (m_UpdateCount > 0)
+				if (m_UpdateCount > 0 && Current != null)
 				{
 					GameSceneManager Render		= m_GameScene.PrepareScene(1) as GameSceneManager;
 					if (Render != null)
@@ -89,7 +92,7 @@ namespace Runner
 						m_FPS++;
 						long Middle		= m_StopWatch.ElapsedTicks;
 
-						m_Game.UpdateRender(Render);
+						Current.UpdateRender(Render);
 						m_GameScene.FinializeScene(1);
 
 						m_UpdateCount		= 0;
