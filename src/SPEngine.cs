@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.IO;
 
@@ -35,8 +36,8 @@ namespace SPEngine
 			List<SPEObjectMaterial> p_MaterialList;
 			SPEObjectMaterial p_CurrMaterial = null;
 			
-			Vector3 p_PosMin = Vector3.Zero;
-			Vector3 p_PosMax = Vector3.Zero;
+			Vector3 p_PosMin = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+			Vector3 p_PosMax = new Vector3(float.MinValue, float.MinValue, float.MinValue);
 			
 			p_FS = File.OpenRead(FilePath);
 			p_ReadObj = new StreamReader(p_FS);
@@ -93,9 +94,9 @@ namespace SPEngine
 								{
 									p_Material.m_DiffuseColor =
 										new Vector4(
-											float.Parse(p_MaterialLine_Segments[1]),
-											float.Parse(p_MaterialLine_Segments[2]),
-											float.Parse(p_MaterialLine_Segments[3]),
+											float.Parse(p_MaterialLine_Segments[1], CultureInfo.InvariantCulture),
+											float.Parse(p_MaterialLine_Segments[2], CultureInfo.InvariantCulture),
+											float.Parse(p_MaterialLine_Segments[3], CultureInfo.InvariantCulture),
 											1.0f);
 									break;
 								}
@@ -123,9 +124,9 @@ namespace SPEngine
 					{
 						Vector3 p_Position =
 							new Vector3(
-									float.Parse(p_Segments[1]),
-									float.Parse(p_Segments[2]),
-									float.Parse(p_Segments[3]));
+									float.Parse(p_Segments[1], CultureInfo.InvariantCulture),
+									float.Parse(p_Segments[2], CultureInfo.InvariantCulture),
+									float.Parse(p_Segments[3], CultureInfo.InvariantCulture));
 									
 						p_PosMin = Vector3.Min(p_PosMin, p_Position);
 						p_PosMax = Vector3.Max(p_PosMax, p_Position);
@@ -137,8 +138,8 @@ namespace SPEngine
 					{
 						p_TCList.Add(
 							new Vector2(
-									float.Parse(p_Segments[1]),
-									1.0f - float.Parse(p_Segments[2])));
+									float.Parse(p_Segments[1], CultureInfo.InvariantCulture),
+									1.0f - float.Parse(p_Segments[2], CultureInfo.InvariantCulture)));
 									
 						break;
 					}
@@ -146,9 +147,9 @@ namespace SPEngine
 					{
 						p_NList.Add(
 							new Vector3(
-									float.Parse(p_Segments[1]),
-									float.Parse(p_Segments[2]),
-									float.Parse(p_Segments[3])));
+									float.Parse(p_Segments[1], CultureInfo.InvariantCulture),
+									float.Parse(p_Segments[2], CultureInfo.InvariantCulture),
+									float.Parse(p_Segments[3], CultureInfo.InvariantCulture)));
 									
 						break;
 					}

@@ -42,7 +42,7 @@ namespace Runner.Tests
 			string Path		= Folder();
 			Obj				= System.IO.Path.Combine(Path, "Tri.obj");
 			File.WriteAllText(Obj, "mtllib Tri.mtl\nv 0 0 0\nv 1 0 0\nv 0 2 0\nvt 0 0\nvt 1 0\nvn 0 0 1\nvn 0 1 0\nusemtl Red\nf 1/1/1 2/2/2 3/1/1\n");
-			File.WriteAllText(System.IO.Path.Combine(Path, "Tri.mtl"), "newmtl Red\nKd 1 0 0\nmap_TextureIdx 1 5\n" + string.Concat(new[] { 1, 2, 4, 8, 16 }.Select(ID => "map_EffectMesh " + ID + "\n")));
+			File.WriteAllText(System.IO.Path.Combine(Path, "Tri.mtl"), "newmtl Red\nKd 1 0.5 0\nmap_TextureIdx 1 5\n" + string.Concat(new[] { 1, 2, 4, 8, 16 }.Select(ID => "map_EffectMesh " + ID + "\n")));
 			return Manager;
 		}
 
@@ -51,7 +51,17 @@ namespace Runner.Tests
 		{
 			string Obj;
 			SPESceneManager Manager	= Models(out Obj);
-			SPERenderObject Model	= SPERenderObject.LoadObj(Obj, Manager);
+			SPERenderObject Model;
+			System.Globalization.CultureInfo Culture	= System.Globalization.CultureInfo.CurrentCulture;
+			System.Globalization.CultureInfo.CurrentCulture	= new System.Globalization.CultureInfo("de-DE");		// a comma for the decimal point
+			try
+			{
+				Model	= SPERenderObject.LoadObj(Obj, Manager);
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture	= Culture;
+			}
 
 			Assert.Equal(new Vector3(1, 2, 0).ToString(), Model.m_Max.ToString());
 			Assert.True(Model.Translate(new Matrix4(new Vector4(1, 0, 0, 0), new Vector4(0, 1, 0, 0), new Vector4(0, 0, 1, 0), new Vector4(5, 0, 0, 1))));
@@ -59,7 +69,7 @@ namespace Runner.Tests
 
 			SPEMesh<SPEVertex_Color> Colored	= Manager.LookUpMesh(1) as SPEMesh<SPEVertex_Color>;
 			Assert.Equal(new Vector4(6, 0, 0, 1).ToString(), Colored.m_VertexList[1].m_Position.ToString());
-			Assert.Equal(new Vector4(1, 0, 0, 1).ToString(), Colored.m_VertexList[1].m_Color.ToString());
+			Assert.Equal(new Vector4(1, 0.5f, 0, 1).ToString(), Colored.m_VertexList[1].m_Color.ToString());
 			Assert.Equal(new Vector3(0, 1, 0).ToString(), (Manager.LookUpMesh(4) as SPEMesh<SPEVertex_Light>).m_VertexList[1].m_Normal.ToString());
 			Assert.Equal(0, Manager.LookUpMesh(2).GetCurrentVertexCount());
 
@@ -273,7 +283,7 @@ namespace Runner.Tests
 		}
 
 		[Fact]
-		public void AMissingHiScoreFileGivesARandomTableThatIsSaved()
+		public void AMissingOrEmptyHiScoreFileGivesARandomTableThatIsSaved()
 		{
 			string Path				= System.IO.Path.Combine(Folder(), "HiScores.txt");
 			SPEHiScoreTable Table	= SPEHiScoreTable.DeSerialize(Path, new Random(3), 10, 20);
@@ -282,6 +292,12 @@ namespace Runner.Tests
 			Assert.All(Table.m_ScoreList, S => Assert.InRange(S.m_Score, 10, 19));
 			Assert.Equal(Table.m_ScoreList.Select(S => S.m_Score).OrderByDescending(S => S), Table.m_ScoreList.Select(S => S.m_Score));
 			Assert.Equal(Table.Serialize(), SPEHiScoreTable.DeSerialize(Path, new Random(4), 0, 1).Serialize());
+
+			// a save cut short: the empty file gets a new table, a half-written line is passed over
+			File.WriteAllText(Path, "");
+			Assert.Equal(SPEHiScoreTable.MaxScores, SPEHiScoreTable.DeSerialize(Path, new Random(3), 10, 20).m_ScoreList.Count);
+			File.WriteAllText(Path, "Ann 172\nFlut");
+			Assert.Equal("Ann 172", SPEHiScoreTable.DeSerialize(Path, new Random(3), 10, 20).Serialize());
 		}
 
 		[Fact]

@@ -52,9 +52,9 @@ namespace Sce.PlayStation.Core.Imaging
 
 	public struct CharMetrics
 	{
-		public float HorizontalAdvance;
-		public float HorizontalBearingX;
-		public float HorizontalBearingY;
+		public int HorizontalAdvance;
+		public int HorizontalBearingX;
+		public int HorizontalBearingY;
 	}
 
 	public class Font : IDisposable
@@ -78,8 +78,8 @@ namespace Sce.PlayStation.Core.Imaging
 			CharMetrics[] Metrics = new CharMetrics[Text.Length];
 			for (int i = 0; i < Text.Length; i++)
 			{
-				Metrics[i].HorizontalAdvance = Size * 0.6f;
-				Metrics[i].HorizontalBearingY = Size * 0.8f;
+				Metrics[i].HorizontalAdvance = Size * 3 / 5;
+				Metrics[i].HorizontalBearingY = Size * 4 / 5;
 			}
 			return Metrics;
 		}

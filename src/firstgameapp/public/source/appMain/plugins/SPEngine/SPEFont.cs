@@ -71,7 +71,7 @@ namespace SPEngine
 				NewTable.m_GlyphTable[ixChar]	= new SPEGlyph(
 					new Vector4(CurrentPosition.X / TextureWidth,
 					            CurrentPosition.Y / TextureHeight,
-								CharMetrics[ixChar].HorizontalAdvance / TextureWidth,
+								(float)CharMetrics[ixChar].HorizontalAdvance / (float)TextureWidth,
 					            (float)MyFont.Metrics.Height / (float)TextureHeight),
 					new Vector2(CharMetrics[ixChar].HorizontalAdvance, MyFont.Metrics.Height),
 					new Vector2(CharMetrics[ixChar].HorizontalAdvance, MyFont.Metrics.Height),

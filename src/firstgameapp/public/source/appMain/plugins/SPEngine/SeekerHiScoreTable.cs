@@ -58,10 +58,16 @@ namespace Seeker
 			foreach(string Slice in Lines)
 			{
 				string	[]	NameScore	= Slice.Split(' ');
+				int			Score;
 				
-				// Name Score
-				Out.InsertScore(new SPEScore(NameScore[0], Int32.Parse(NameScore[1])));
+				// Name Score; a line cut short, as by an interrupted save, is passed over
+				if(NameScore.Length > 1 && Int32.TryParse(NameScore[1], out Score))
+					Out.InsertScore(new SPEScore(NameScore[0], Score));
 			}
+			
+			// nothing could be read: a new table, as when there is no file
+			if(Out.m_ScoreList.Count == 0)
+				Out.ResetScores(Rand);
 			
 			return Out;
 		}
