@@ -51,7 +51,7 @@ namespace SPEngine
 	    }
         public static void SetBufferTriangleCircle(SPEMesh<SPEVertex_Simple> M, int t, Vector3 Position, float Radius, Vector4 Clr, int Steps)
         {
-            float DeltaTheta = 2.0f * FMath.Pi / (float)Steps;
+            float DeltaTheta = 2.0f * FMath.PI / (float)Steps;
 
             Vector3 PreviousPoint = new Vector3(FMath.Cos(-DeltaTheta), FMath.Sin(-DeltaTheta), 0.0f);
             Vector3 CurrentPoint;
@@ -87,7 +87,7 @@ namespace SPEngine
         }
         public static void SetBufferLineCircle(SPEMesh<SPEVertex_Simple> M, int l, Vector3 Position, float Radius, Vector4 Clr, int Steps)
         {
-            float DeltaTheta = 2.0f * FMath.Pi / (float)Steps;
+            float DeltaTheta = 2.0f * FMath.PI / (float)Steps;
 
             Vector3 PreviousPoint = new Vector3(FMath.Cos(-DeltaTheta), FMath.Sin(-DeltaTheta), 0.0f);
             Vector3 CurrentPoint;

@@ -210,7 +210,6 @@ namespace Sce.PlayStation.Core
 	public static class FMath
 	{
 		public const float PI = (float)Math.PI;
-		public const float Pi = PI;
 
 		public static float Sin(float X) { return (float)Math.Sin(X); }
 		public static float Cos(float X) { return (float)Math.Cos(X); }
