@@ -199,7 +199,7 @@ namespace Runner.Tests
 
 			GameSceneManager Render	= Scene.PrepareScene(1) as GameSceneManager;
 			Run.UpdateRender(Render);
-			Scene.FinializeScene(1);
+			Scene.FinalizeScene(1);
 
 			SPEMesh World	= Scene.LookUpMesh(1);
 			Assert.Equal(Run.m_GridVerticeCount + Run.m_ObjectVerticeCount + 12, World.GetCurrentVertexCount());
@@ -217,7 +217,7 @@ namespace Runner.Tests
 			App.Play("Ann");
 			GameSceneManager Scene	= AppMain.m_GameScene;
 			Scene.PrepareScene(1);
-			Scene.FinializeScene(1);
+			Scene.FinalizeScene(1);
 
 			App.Tap(AppMain.m_GameMenu, "PauseBtn");
 			App.Tap(AppMain.m_GameMenu, "QuitBtn");

@@ -273,7 +273,7 @@ namespace Runner {
 					m_HiScorePosition.X = AppMain.m_Graphics.Screen.Width;
 				}
 				
-				AppMain.m_GameScene.FinializeScene(2);
+				AppMain.m_GameScene.FinalizeScene(2);
 			}
 			
 			m_HiScorePosition.X -= 1;

@@ -20,9 +20,9 @@ namespace Runner
 		// hand-overs of scene 1 since the last reset (a new run resets it)
 		public int					m_UpdateCount			= 0;
 
-		public override void FinializeScene(int ID)
+		public override void FinalizeScene(int ID)
 		{
-			base.FinializeScene(ID);
+			base.FinalizeScene(ID);
 
 			if (ID == 1)
 			{

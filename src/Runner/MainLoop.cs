@@ -93,7 +93,7 @@ namespace Runner
 						long Middle		= m_StopWatch.ElapsedTicks;
 
 						Current.UpdateRender(Render);
-						m_GameScene.FinializeScene(1);
+						m_GameScene.FinalizeScene(1);
 
 						m_UpdateCount		= 0;
 					}

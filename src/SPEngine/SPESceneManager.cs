@@ -5,7 +5,7 @@ using Sce.PlayStation.Core.Graphics;
 namespace SPEngine
 {
 	// holds what a game draws: its cameras, meshes, sprite sheets and fonts, and which meshes make up each scene.
-	// A scene is written by the update thread between PrepareScene and FinializeScene, then drawn by the renderer.
+	// A scene is written by the update thread between PrepareScene and FinalizeScene, then drawn by the renderer.
 	public class SPESceneManager
 	{
 		public GraphicsContext m_Graphics;
@@ -72,7 +72,7 @@ namespace SPEngine
 		}
 		
 		// hands the scene over to the renderer
-		public virtual void FinializeScene(int ID)
+		public virtual void FinalizeScene(int ID)
 		{
 			List<SPEMesh> p_Scene = m_SceneList[ID];
 			
