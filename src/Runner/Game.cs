@@ -109,7 +109,7 @@ namespace Runner
 		public const float			ShipRotationSpeed		= 0.0100530962f;
 		public const float			ShipRotationDegrade		= 0.9f;
 
-		public const float			Verical					= 1.5f;
+		public const float			Vertical				= 1.5f;
 
 		public const int			MaxJumpCounter			= 30;
 		public const float			RollSpeed				= 0.005f;
