@@ -81,7 +81,7 @@ namespace Seeker
 			};
 			
 			m_ScoreList.Clear();
-			for(int i = 0; i < 6; i++)
+			for(int i = 0; i < MaxScores; i++)
 				InsertScore(new SPEScore(Names[Rand.Next(Names.Length)], Rand.Next(m_MinScore, m_MaxScore)));
 			
 			Save();
