@@ -39,7 +39,7 @@ namespace NeoSnake
 		
 		public static float MakeTime(long Ticks, long Resolution)
 		{
-			return ((float)Ticks / (float)Resolution);
+			return ((float)Ticks / Resolution);
 		}
 		
 		public void Play(long Current)

@@ -123,7 +123,7 @@ namespace Runner
 		public const float			IncrementRate			= 0.0025f;
 
 		public const float			ShipThetaSize			= (float)Math.PI / 25.0f;
-		public const float			ThetaStep				= ((float)(Math.PI * 2.0f) / (float)TilesWide);
+		public const float			ThetaStep				= ((float)(Math.PI * 2.0f) / TilesWide);
 		public const float			MaxSpeed				= 1.75f;
 
 		public const float			MinTargetYTheta			= -(float)Math.PI * 0.5f;
@@ -276,7 +276,7 @@ namespace Runner
 		public void CalculateShipMatrix()
 		{
 			float Size				= 8.5f;
-			float Slerp				= ((float)(m_Depth)) / TilesDepth;
+			float Slerp				= m_Depth / TilesDepth;
 
 			Matrix4 Matrix1			= m_Rows[ShipRow].m_Matrix;
 			Matrix4 Matrix2			= m_Rows[ShipRow + 1].m_Matrix;
@@ -497,7 +497,7 @@ namespace Runner
 
 			for (int Row = 0; Row < TilesDeep; Row++)
 			{
-				Vector3 NewPoint	= new Vector3(0.0f, 0.0f, (float)Row * TilesDepth);
+				Vector3 NewPoint	= new Vector3(0.0f, 0.0f, Row * TilesDepth);
 
 				if (Row > 0)
 				{

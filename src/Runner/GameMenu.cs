@@ -293,7 +293,7 @@ namespace Runner {
 			m_Score = new SPEScore(AppMain.m_MainMenu.m_UserName, 0);
 			m_InsertedScore = false;
 			m_HiScoreText = "Hi-Score: " + AppMain.m_MainMenu.m_HighScores.Serialize().Replace('\n', ' ');
-            m_HiScorePosition = new Vector2((float)AppMain.m_Graphics.Screen.Width, (float)AppMain.m_Graphics.Screen.Height);
+            m_HiScorePosition = new Vector2(AppMain.m_Graphics.Screen.Width, AppMain.m_Graphics.Screen.Height);
         }
 		
         public GameMenu() {

@@ -76,7 +76,7 @@ namespace Runner
 
 		public GameSceneManager(GraphicsContext Graphics) : base(Graphics)
 		{
-			float Aspect			= (float)Graphics.Screen.Width / (float)Graphics.Screen.Height;
+			float Aspect			= (float)Graphics.Screen.Width / Graphics.Screen.Height;
 
 			m_CameraList.Add(new SPECamera(0, FMath.PI / 3.0f, Aspect, 0.1f, 1000.0f, 1.0f));
 			m_CameraList.Add(new SPECamera(1, FMath.PI / 3.0f, Aspect, 0.1f, 1000.0f, 1.0f));

@@ -95,7 +95,7 @@ namespace Runner
 		public void NextFile(GraphicsContext Graphics)
 		{
 			++Files;
-			LoadBar.Progress = ((float)Files / (float)MaxFiles);
+			LoadBar.Progress = ((float)Files / MaxFiles);
 			
 			Graphics.Clear(ClearMask.Color);
 			AppMain.m_GameScene.DrawSplash();

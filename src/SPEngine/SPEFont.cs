@@ -71,8 +71,8 @@ namespace SPEngine
 				NewTable.m_GlyphTable[ixChar]	= new SPEGlyph(
 					new Vector4(CurrentPosition.X / TextureWidth,
 					            CurrentPosition.Y / TextureHeight,
-								(float)CharMetrics[ixChar].HorizontalAdvance / (float)TextureWidth,
-					            (float)MyFont.Metrics.Height / (float)TextureHeight),
+								(float)CharMetrics[ixChar].HorizontalAdvance / TextureWidth,
+					            (float)MyFont.Metrics.Height / TextureHeight),
 					new Vector2(CharMetrics[ixChar].HorizontalAdvance, MyFont.Metrics.Height),
 					new Vector2(CharMetrics[ixChar].HorizontalAdvance, MyFont.Metrics.Height),
 					new Vector2(CharMetrics[ixChar].HorizontalBearingX, CharMetrics[ixChar].HorizontalBearingY)

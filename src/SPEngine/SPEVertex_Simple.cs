@@ -51,7 +51,7 @@ namespace SPEngine
 	    }
         public static void SetBufferTriangleCircle(SPEMesh<SPEVertex_Simple> M, int t, Vector3 Position, float Radius, Vector4 Clr, int Steps)
         {
-            float DeltaTheta = 2.0f * FMath.PI / (float)Steps;
+            float DeltaTheta = 2.0f * FMath.PI / Steps;
 
             Vector3 PreviousPoint = new Vector3(FMath.Cos(-DeltaTheta), FMath.Sin(-DeltaTheta), 0.0f);
             Vector3 CurrentPoint;
@@ -69,7 +69,7 @@ namespace SPEngine
         }
         public static void SetBufferTriangleCircle(SPEMesh<SPEVertex_Simple> M, int t, Vector3 Position, float Radius, Vector4 Clr, int Steps, float MinTheta, float MaxTheta)
         {
-            float DeltaTheta = (MaxTheta - MinTheta) / (float)Steps;
+            float DeltaTheta = (MaxTheta - MinTheta) / Steps;
 
             Vector3 PreviousPoint = new Vector3(FMath.Cos(MinTheta), FMath.Sin(MinTheta), 0.0f);
             Vector3 CurrentPoint;
@@ -87,7 +87,7 @@ namespace SPEngine
         }
         public static void SetBufferLineCircle(SPEMesh<SPEVertex_Simple> M, int l, Vector3 Position, float Radius, Vector4 Clr, int Steps)
         {
-            float DeltaTheta = 2.0f * FMath.PI / (float)Steps;
+            float DeltaTheta = 2.0f * FMath.PI / Steps;
 
             Vector3 PreviousPoint = new Vector3(FMath.Cos(-DeltaTheta), FMath.Sin(-DeltaTheta), 0.0f);
             Vector3 CurrentPoint;
@@ -104,7 +104,7 @@ namespace SPEngine
         }
         public static void SetBufferLineCircle(SPEMesh<SPEVertex_Simple> M, int l, Vector3 Position, float Radius, Vector4 Clr, int Steps, float MinTheta, float MaxTheta)
         {
-            float DeltaTheta = (MaxTheta - MinTheta) / (float)Steps;
+            float DeltaTheta = (MaxTheta - MinTheta) / Steps;
 
             Vector3 PreviousPoint = new Vector3(FMath.Cos(MinTheta), FMath.Sin(MinTheta), 0.0f);
             Vector3 CurrentPoint;

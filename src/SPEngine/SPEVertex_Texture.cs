@@ -53,7 +53,7 @@ namespace SPEngine
 		// Helpers
 		public static void SetBufferTriangleCircle(SPEMesh<SPEVertex_Texture> M, int t, Vector3 Position, float Radius, int Steps)
 		{
-			float NormalizedStepRads = (2.0f*FMath.PI)/(float)Steps;
+			float NormalizedStepRads = (2.0f*FMath.PI)/Steps;
 			Vector3 VertexA = new Vector3(FMath.Cos(-NormalizedStepRads), FMath.Sin(-NormalizedStepRads), 0.0f);
 
 			for(int i = 0; i < Steps; ++i)
@@ -71,7 +71,7 @@ namespace SPEngine
 
 		public static void SetBufferTriangleCircle(SPEMesh<SPEVertex_Texture> M, int t, Vector3 Position, float Radius, int Steps, float MinTheta, float MaxTheta)
 		{
-			float NormalizedStepRads = (MaxTheta-MinTheta)/(float)Steps;
+			float NormalizedStepRads = (MaxTheta-MinTheta)/Steps;
 			Vector3 VertexA = new Vector3(FMath.Cos(MinTheta), FMath.Sin(MinTheta), 0.0f);
 
 			for(int i = 0; i < Steps; ++i)
@@ -89,7 +89,7 @@ namespace SPEngine
 
 		public static void SetBufferLineCircle(SPEMesh<SPEVertex_Texture> M, int l, Vector3 Position, float Radius, int Steps)
 		{
-			float NormalizedStepRads = (2.0f*FMath.PI)/(float)Steps;
+			float NormalizedStepRads = (2.0f*FMath.PI)/Steps;
 			Vector3 VertexA = new Vector3(FMath.Cos(-NormalizedStepRads), FMath.Sin(-NormalizedStepRads), 0.0f);
 
 			for(int i = 0; i < Steps; ++i)
@@ -106,7 +106,7 @@ namespace SPEngine
 
 		public static void SetBufferLineCircle(SPEMesh<SPEVertex_Texture> M, int l, Vector3 Position, float Radius, int Steps, float MinTheta, float MaxTheta)
 		{
-			float NormalizedStepRads = (MaxTheta-MinTheta)/(float)Steps;
+			float NormalizedStepRads = (MaxTheta-MinTheta)/Steps;
 			Vector3 VertexA = new Vector3(FMath.Cos(MinTheta), FMath.Sin(MinTheta), 0.0f);
 
 			for(int i = 0; i < Steps; ++i)
