@@ -14,7 +14,7 @@ namespace NeoSnake
         public bool Update()
         {
             m_Position += m_Velocity;
-            return (m_AliveTicks-- <= 0) ? true : false;
+            return m_AliveTicks-- <= 0;
         }
 
         public SPEParticle(Vector3 Position, Vector3 Velocity, Vector4 Color, int AliveTicks)

@@ -455,8 +455,7 @@ namespace Runner
 			m_TargetTheta			= new Vector2(m_TargetTheta.X + NextTheta.X, NextTheta.Y);
 
 			float Cos				= FMath.Cos(m_TargetTheta.Y);
-			Vector3 NextVector		= new Vector3(FMath.Cos(m_TargetTheta.X) * Cos, FMath.Sin(m_TargetTheta.Y), FMath.Sin(m_TargetTheta.X) * Cos);
-			m_TargetVector			= NextVector;
+			m_TargetVector			= new Vector3(FMath.Cos(m_TargetTheta.X) * Cos, FMath.Sin(m_TargetTheta.Y), FMath.Sin(m_TargetTheta.X) * Cos);
 		}
 
 		public void CalculateVerticeCount()

@@ -90,7 +90,6 @@ namespace Runner
 					if (Render != null)
 					{
 						m_FPS++;
-						long Middle		= m_StopWatch.ElapsedTicks;
 
 						Current.UpdateRender(Render);
 						m_GameScene.FinalizeScene(1);

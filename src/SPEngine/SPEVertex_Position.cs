@@ -45,19 +45,18 @@ namespace SPEngine
 		{
 			float	OneStep	= 	(2.0f * (float)Math.PI) / Steps;
 			Vector3 PreCalc	= 	new Vector3(FMath.Cos(-OneStep), FMath.Sin(-OneStep), 0);
-			Vector3 PreRad	=	new Vector3(Position.X, Position.Y, Position.Z);
 			
 			for(int i = 0; i < Steps; i++)
 			{
 				Vector3 PostCalc = new Vector3(FMath.Cos(OneStep * i), FMath.Sin(OneStep * i), 0);
 				
-				M.m_VertexList[t].SetVertex(PreRad + PreCalc * Radius);
+				M.m_VertexList[t].SetVertex(Position + PreCalc * Radius);
 				t++;
 
 				M.m_VertexList[t].SetVertex(Position);
 				t++;
 
-				M.m_VertexList[t].SetVertex(PreRad + PostCalc * Radius);
+				M.m_VertexList[t].SetVertex(Position + PostCalc * Radius);
 				t++;
 				
 				PreCalc = PostCalc;
@@ -68,15 +67,14 @@ namespace SPEngine
         {
             float OneStep = (MaxTheta - MinTheta) / Steps;
             Vector3 PreCalc = new Vector3(FMath.Cos(MinTheta), FMath.Sin(MinTheta), 0);
-            Vector3 PreRad = new Vector3(Position.X, Position.Y, Position.Z);
             for (int i = 0; i < Steps; i++)
             {
                 Vector3 PostCalc = new Vector3(FMath.Cos(MinTheta + (i + 1) * OneStep), FMath.Sin(MinTheta + (i + 1) * OneStep), 0);
-                M.m_VertexList[t].SetVertex(PreRad + PreCalc * Radius);
+                M.m_VertexList[t].SetVertex(Position + PreCalc * Radius);
                 t++;
                 M.m_VertexList[t].SetVertex(Position);
                 t++;
-                M.m_VertexList[t].SetVertex(PreRad + PostCalc * Radius);
+                M.m_VertexList[t].SetVertex(Position + PostCalc * Radius);
                 t++;
                 PreCalc = PostCalc;
             }
@@ -86,16 +84,15 @@ namespace SPEngine
 		{
 			float	OneStep	= 	(2.0f * (float)Math.PI) / Steps;
 			Vector3 PreCalc	= 	new Vector3(FMath.Cos(-OneStep), FMath.Sin(-OneStep), 0);
-			Vector3 PreRad	=	new Vector3(Position.X, Position.Y, Position.Z);
 			
 			for(int i = 0; i < Steps; i++)
 			{
 				Vector3 PostCalc = new Vector3(FMath.Cos(OneStep * i), FMath.Sin(OneStep * i), 0);
 				
-				M.m_VertexList[l].SetVertex(PreRad + PreCalc * Radius);
+				M.m_VertexList[l].SetVertex(Position + PreCalc * Radius);
 				l++;
 
-				M.m_VertexList[l].SetVertex(PreRad + PostCalc * Radius);
+				M.m_VertexList[l].SetVertex(Position + PostCalc * Radius);
 				l++;
 				
 				PreCalc = PostCalc;
@@ -106,15 +103,14 @@ namespace SPEngine
 		{
 			float OneStep = (MaxTheta - MinTheta) / Steps;
 			Vector3 PreCalc = new Vector3(FMath.Cos(MinTheta), FMath.Sin(MinTheta), 0);
-			Vector3 PreRad = new Vector3(Position.X, Position.Y, Position.Z);
 
 			for (int i = 0; i < Steps; i++)
 			{
 				Vector3 PostCalc = new Vector3(FMath.Cos(MinTheta + OneStep * (i + 1)), FMath.Sin(MinTheta + OneStep * (i + 1)), 0);
 
-				M.m_VertexList[l].SetVertex(PreRad + PreCalc * Radius);
+				M.m_VertexList[l].SetVertex(Position + PreCalc * Radius);
 				l++;
-				M.m_VertexList[l].SetVertex(PreRad + PostCalc * Radius);
+				M.m_VertexList[l].SetVertex(Position + PostCalc * Radius);
 				l++;
 				PreCalc = PostCalc;
 			}

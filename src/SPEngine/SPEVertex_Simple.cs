@@ -386,14 +386,13 @@ namespace SPEngine
         }
         public static VertexBuffer MakeVertexBuffer(int Vertices)
         {
-            int vCount = Vertices;
             VertexFormat[] vFormat =
                 {
                     VertexFormat.Float4, //Position
                     VertexFormat.Float4, //Color
                     VertexFormat.Float2  //Texcoord
                 };
-            return new VertexBuffer(vCount, vFormat);
+            return new VertexBuffer(Vertices, vFormat);
         }
     }
 }
