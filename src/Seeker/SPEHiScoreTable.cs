@@ -48,11 +48,6 @@ namespace Seeker
 				Reader.Close();
 				Stream.Close();
 			}
-			else
-			{
-				Out.ResetScores(Rand);
-				return Out;
-			}
 			
 			string	[]	Lines			= Data.Split('\n');
 			foreach(string Slice in Lines)
@@ -65,7 +60,7 @@ namespace Seeker
 					Out.InsertScore(new SPEScore(NameScore[0], Score));
 			}
 			
-			// nothing could be read: a new table, as when there is no file
+			// no file, or nothing could be read from it: a new table
 			if(Out.m_ScoreList.Count == 0)
 				Out.ResetScores(Rand);
 			
